@@ -1,0 +1,7 @@
+namespace Kakera
+{
+    internal interface IPicker
+    {
+        void Show(string title, string outputFileName, int maxSize);
+    }
+}
