@@ -319,8 +319,8 @@ public class MainUI : MonoBehaviour
     }
 
     /// <summary>
-    /// index 0 toggles a favourite; 1, 2 and 3 clear the colouring order and ad markers and remove
-    /// the stored file first.
+    /// index 0 toggles a favourite; 1, 2 and 3 clear the colouring order and ad markers first; 1
+    /// removes the photo's files, 2 and 3 make the grey working copy again.
     /// </summary>
     public void SelectFavorite(Transform panel, int catNo, int picNo, int index)
     {
@@ -358,8 +358,8 @@ public class MainUI : MonoBehaviour
                     File.Delete(path + "temp" + ".png");
                 }
             }
-            else //Color or Lock remove
-                File.Delete(Path.Combine(Application.persistentDataPath, catNo + "-" + picNo + ".png"));
+            else //Color or Lock remove: the grey working copy is made again from the colour copy
+                Database.o.SaveSourceImage(Database.o.GetSourceImage(catNo, picNo).texture, catNo, picNo, false, true);
         }
         else if (index == 0)
         {//favorite

@@ -82,14 +82,15 @@ public class NotificationUI : MonoBehaviour
         notificationPanel.GetChild(1).gameObject.SetActive(true);
         notificationPanel.GetChild(3).gameObject.SetActive(false);
 
+        // Only server notices have a positive type; the closed one is reported as viewed before
+        // the next one replaces currentType.
+        if (currentType > 0)
+            Web.ViewNotification(currentType);
         if (notificationQueue.Count > 0)
         {
             Show(notificationQueue[0]);
             notificationQueue.RemoveAt(0);
         }
-        // Only server notices have a positive type; they are reported as viewed.
-        if (currentType > 0)
-            Web.ViewNotification(currentType);
     }
 
     /// <summary>

@@ -254,9 +254,10 @@ public class Picture : MonoBehaviour
         // Do not save interactions of recap.
         if (state < 3 && shape.Count > 0) // Let's add some spice and audio/visual/progressive effects.
         {
-            // Only states 1 and 2 with a non-empty shape enter the history, so replays never
-            // append to it.
-            Recap.o.coloringOrder += "," + x + "," + y + "," + colorNo;
+            // Only fills (state 1) with a non-empty shape enter the history, so an undo does not
+            // put back the stroke it removed and replays never append to it.
+            if (state == 1)
+                Recap.o.coloringOrder += "," + x + "," + y + "," + colorNo;
             Audio.time = Time.time + 0.1f;
 
             GameUi.o.pictureBar.fillAmount = (100 * filledBoxes) / totalBoxes / 100f;
