@@ -312,7 +312,7 @@ public class Host
         }
     }
 
-    static Transform Find(string path)
+    public static Transform Find(string path)
     {
         string[] names = path.Split('/');
         return Match(Roots(), names, 0) ?? All().Select(node => Match(Children(node), names, 0)).FirstOrDefault(found => found != null)
