@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Object (fake null, Destroy, Instantiate, Find), ScriptableObject and the serializer.
+// Stand-in for the Unity engine (UnityEngine): Object (fake null, Destroy, Instantiate), ScriptableObject and the serializer.
 #pragma warning disable SYSLIB0050 // the serializer reads [Serializable] and [NonSerialized], as Unity does
 using System;
 using System.Collections;
@@ -42,19 +42,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) => Serializer.Instantiate(original, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Serializer.Instantiate(original, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Serializer.Instantiate(original, null, null);
-
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			var found = new List<Object>();
-			foreach (var go in Engine.objects.ToArray())
-			{
-				if (!go.alive || !go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) found.Add(go);
-				foreach (var c in go.components) if (type.IsInstanceOfType(c)) found.Add(c);
-			}
-			return found.ToArray();
-		}
 	}
 
 	public class ScriptableObject : Object
@@ -65,7 +52,6 @@ namespace UnityEngine
 			Serializer.Fill(o, 0);
 			return o;
 		}
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 	}
 
 	// What Unity's serializer does to script objects: fills null fields at creation, copies fields on Instantiate.
