@@ -67,6 +67,8 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected Host Start(bool firstStart = false)
     {
+        // Every test runs on this one device, which keeps its id: its notices start unviewed again.
+        Server.Viewed.Clear();
         data = Path.Combine(Path.GetTempPath(), "cbn-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         if (!firstStart)

@@ -96,6 +96,7 @@ public class MenuTests : GameTest
     {
         Start();
         int old = PlayerPrefs.GetInt("ID");
+        Server.Devices[old]["country"] = "";
         PlayerPrefs.SetString("lockedPics", "4-1");
         PlayerPrefs.SetString("Categories", "Favorites,My Photos,Coloring,Completed,Animals");
         Restart();
@@ -104,7 +105,7 @@ public class MenuTests : GameTest
         Assert.True(Active(Rows + "1/Strip/#1/Lock"));
         Do("wait 1");
         int id = PlayerPrefs.GetInt("ID");
-        Assert.NotEqual(old, id);
+        Assert.Equal(old, id);
         Assert.Equal("Ireland", Server.Devices[id]["country"]);
         Assert.Equal(Database.o.appID, Server.Devices[id]["appId"]);
         Assert.Equal(ServerStandIn.Categories, PlayerPrefs.GetString("Categories"));

@@ -73,7 +73,11 @@ public class ServerStandIn : IDisposable
 					geoplugin_continentCode = "EU", geoplugin_continentName = "Europe", geoplugin_timezone = "Europe/Dublin", geoplugin_currencyCode = "EUR" };
 				break;
 			case "register.php":
-				id = Interlocked.Increment(ref lastId);
+				// A device that registered before (same deviceId and appId) keeps its id; its form is the new one.
+				id = Devices.FirstOrDefault(d => F("deviceId").Length > 0 && d.Value.GetValueOrDefault("deviceId") == F("deviceId")
+					&& d.Value.GetValueOrDefault("appId") == F("appId")).Key;
+				if (id == 0)
+					id = Interlocked.Increment(ref lastId);
 				Devices[id] = f?.ToDictionary(p => p.Key, p => p.Value.ToString()) ?? new();
 				answer = new { id, categories = Categories, locked = Locked };
 				break;
