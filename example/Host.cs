@@ -32,6 +32,8 @@ public class Host
     {
         for (string line; (line = input.ReadLine()) != null && line.Trim() != "quit";)
             Console.Write(Execute(line));
+        // Leaving the app: the phone takes the focus away and pauses it.
+        Console.Write(Execute("pause"));
     }
 
     /// <summary>

@@ -8,8 +8,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The two scenes as their scene files hold them: the objects that the scripts' serialized fields
-/// point at, the children the code reaches by GetChild, and the buttons a scene wires to a method
-/// with a fixed argument (every other button's method is reached by "call").
+/// point at, the children the code reaches by GetChild, and the methods the scene wires to its buttons.
 /// </summary>
 public static class Scenes
 {
@@ -31,14 +30,14 @@ public static class Scenes
         GameObject menu = Go("Menu", canvas), top = Go("TopBar", menu);
         Click(Go("Home", top, typeof(Button)), () => main.SwitchMode(true));
         Click(Go("Library", top, typeof(Button)), () => main.SwitchMode(false));
-        Set(main, "inAppPurchaseBtn", Go("Purchase", top, typeof(Button)));
+        Set(main, "inAppPurchaseBtn", Click(Go("Purchase", top, typeof(Button)), pictureUI.PurchaseAllImages));
         GameObject settingsBtn = Go("Settings", top, typeof(Button));
         GameObject categories = Go("Categories", menu, typeof(ScrollRect));
         GameObject categoryContents = Go("Content", categories);
         Go("Header", categoryContents);
         GameObject pictures = Go("Pictures", menu, typeof(ScrollRect));
         GameObject pictureContents = Go("Content", pictures), toolbar = Go("Toolbar", pictureContents);
-        Go("Back", toolbar, typeof(Button));
+        Click(Go("Back", toolbar, typeof(Button)), main.UI_Back);
         Set(main, "picturesTitle", Go("Title", toolbar, typeof(Text)));
         foreach (string name in new[] { "Trash", "Favorites" })
         {
@@ -68,7 +67,7 @@ public static class Scenes
         Set(banners.GetComponent<BannerUI>(), "bannersAds", ads);
         Set(banners.GetComponent<BannerUI>(), "bannerScrollRect", banners);
         Set(banners.GetComponent<BannerUI>(), "scrollbar", Go("Scrollbar", banners, typeof(Scrollbar)));
-        Go("Home", banners, typeof(Button));
+        Click(Go("Home", banners, typeof(Button)), banners.GetComponent<BannerUI>().UI_OpenHomePage);
 
         // Settings: the resolution slider and one label a factor (1..6).
         GameObject settings = Go("Settings", canvas);
@@ -82,7 +81,7 @@ public static class Scenes
         foreach (string mode in new[] { "Very Low", "Low", "Average", "Normal", "High", "Very High" })
             Label(Go(mode.Replace(" ", ""), modes, typeof(Text)), mode);
         main.resolutionModes = modes.transform;
-        Go("Apply", settings, typeof(Button));
+        Click(Go("Apply", settings, typeof(Button)), main.UI_SetResolution);
         Click(Go("Close", settings, typeof(Button)), () => settings.SetActive(false));
         settings.SetActive(false);
 
@@ -90,17 +89,18 @@ public static class Scenes
         GameObject panel = Go("Picture", canvas);
         Set(pictureUI, "picturePanel", panel);
         Set(pictureUI, "image", Go("Image", panel, typeof(Image)));
-        Set(pictureUI, "favoriteBtn", Go("Favorite", panel, typeof(Image), typeof(Button)));
-        Set(pictureUI, "rotateBtn", Go("Rotate", panel, typeof(Image), typeof(Button)));
-        Set(pictureUI, "unlockBtn", Go("Unlock", panel, typeof(Image), typeof(Button)));
-        Set(pictureUI, "buyTrigger", Go("BuyTrigger", panel, typeof(Button)));
-        Go("Start", panel, typeof(Button));
-        Go("Close", panel, typeof(Button));
+        Set(pictureUI, "favoriteBtn", Click(Go("Favorite", panel, typeof(Image), typeof(Button)), pictureUI.ToggleFavorite));
+        Set(pictureUI, "rotateBtn", Click(Go("Rotate", panel, typeof(Image), typeof(Button)), pictureUI.RotateImage));
+        Set(pictureUI, "unlockBtn", Click(Go("Unlock", panel, typeof(Image), typeof(Button)), pictureUI.Unlock));
+        Set(pictureUI, "buyTrigger", Click(Go("BuyTrigger", panel, typeof(Button)), pictureUI.Unlock));
+        Click(Go("Start", panel, typeof(Button)), pictureUI.StartColoring);
+        Click(Go("Close", panel, typeof(Button)), pictureUI.Close);
         panel.SetActive(false);
         GameObject purchase = Go("Purchase", canvas);
         Set(pictureUI, "purchasePanel", purchase);
-        Go("BuyAll", purchase, typeof(Button));
-        Go("Watch", purchase, typeof(Button));
+        Click(Go("BuyAll", purchase, typeof(Button)), pictureUI.PurchaseAllImages);
+        // The ad manager kept from the first menu (a later scene's copy removes itself).
+        Click(Go("Watch", purchase, typeof(Button)), () => AdManager.o.ShowRewarded());
         Click(Go("Close", purchase, typeof(Button)), () => purchase.SetActive(false));
         purchase.SetActive(false);
         Set(pictureUI, "loadingImg", Loading(canvas));
@@ -108,17 +108,17 @@ public static class Scenes
         // Notices: the overlay holds the panel (close, ask for feedback, feedback form, notice).
         GameObject overlay = Go("Notification", canvas), notice = Go("Panel", overlay);
         Set(notificationUI, "notificationPanel", notice);
-        Go("Close", notice, typeof(Button));
+        Click(Go("Close", notice, typeof(Button)), notificationUI.UI_Close);
         GameObject ask = Go("Ask", notice), form = Go("Feedback", notice), message = Go("Notice", notice);
         Label(Go("Message", ask, typeof(Text)), "Do you like the game? Rate it or tell us what to make better.");
-        Go("Rate", ask, typeof(Button));
+        Click(Go("Rate", ask, typeof(Button)), main.UI_OpenAppLink);
         Click(Go("Feedback", ask, typeof(Button)), () => { ask.SetActive(false); form.SetActive(true); });
         Label(Go("Title", form, typeof(Text)), "Feedback");
         Label(Go("Hint", form, typeof(Text)), "Your message");
         InputField input = Go("Input", form, typeof(InputField)).GetComponent<InputField>();
         input.onValueChanged.AddListener((text) => notificationUI.UI_SetInteractable(input));
         Click(Go("Send", form, typeof(Button)), () => notificationUI.UI_SendFeedback(input)).GetComponent<Button>().interactable = false;
-        Go("Ok", message, typeof(Button));
+        Click(Go("Ok", message, typeof(Button)), notificationUI.UI_Close);
         Go("Title", message, typeof(Text));
         Text body = Go("Message", Go("Body", message, typeof(Button)), typeof(Text)).GetComponent<Text>();
         Click(body.transform.parent.gameObject, () => notificationUI.UI_OpenLink(body));
@@ -168,10 +168,10 @@ public static class Scenes
         GameUi ui = canvas.GetComponent<GameUi>();
         GameObject panel = Go("GamePlay", canvas);
         ui.gamePlayPanel = panel;
-        Go("Back", panel, typeof(Button));
-        Go("Undo", panel, typeof(Button));
-        Set(ui, "musicBtn", Go("Music", panel, typeof(Image), typeof(Button)));
-        Set(ui, "soundBtn", Go("Sound", panel, typeof(Image), typeof(Button)));
+        Click(Go("Back", panel, typeof(Button)), ui.BackBtn);
+        Click(Go("Undo", panel, typeof(Button)), ui.UndoBtn);
+        Set(ui, "musicBtn", Click(Go("Music", panel, typeof(Image), typeof(Button)), ui.ToggleMusicList));
+        Set(ui, "soundBtn", Click(Go("Sound", panel, typeof(Image), typeof(Button)), ui.SoundBtn));
         ui.pictureBar = Go("Fill", Go("Bar", panel, typeof(Image)), typeof(Image)).GetComponent<Image>();
         ui.remainingBoxes = Go("Remaining", panel, typeof(Text)).GetComponent<Text>();
         ui.selectedColor = Go("Selected", panel, typeof(Image)).GetComponent<Image>();
@@ -194,7 +194,7 @@ public static class Scenes
         ui.musicList.SetActive(false);
 
         GameObject recap = Go("Recap", canvas);
-        Go("Close", recap, typeof(Button));
+        Click(Go("Close", recap, typeof(Button)), gameObject.GetComponent<Recap>().UI_Close);
         Set(gameObject.GetComponent<Recap>(), "recapPanel", recap);
         recap.SetActive(false);
 

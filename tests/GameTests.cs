@@ -87,7 +87,7 @@ public class GameTests : GameTest
     {
         Start();
         Do("tap Canvas/Menu/Categories/Content/#1/Strip/#0");
-        Do("call PictureUI.StartColoring");
+        Do("tap Canvas/Picture/Start");
         Do("wait 3");
         Assert.True(Game.o.audio.isPlaying && Game.o.audio.volume > 0);
         Assert.Same(Game.o.clips[Game.o.clipNo], Game.o.audio.clip);
@@ -197,7 +197,7 @@ public class GameTests : GameTest
     {
         TwoStrokes();
         int a = Near(Ax, Ey, -1), b = Near(Bx, Ey, -1), left = Near(Bx, Ey, 1);
-        Do("call GameUi.UndoBtn");
+        Do("tap Canvas/GamePlay/Undo");
         Assert.Equal(0, Near(Bx, Ey, -1));
         Assert.Equal(left + b, Near(Bx, Ey, 1));
         Assert.Equal(a, Near(Ax, Ey, -1));
@@ -210,8 +210,8 @@ public class GameTests : GameTest
     {
         TwoStrokes();
         int before = Triples(History), a = Near(Ax, Ey, -1);
-        Do("call GameUi.UndoBtn");
-        Do("call GameUi.BackBtn");
+        Do("tap Canvas/GamePlay/Undo");
+        Do("tap Canvas/GamePlay/Back");
         Do("wait 7");
         OpenGame();
         Assert.Equal(0, Near(Bx, Ey, -1));
@@ -251,7 +251,7 @@ public class GameTests : GameTest
         Open();
         const string list = "Canvas/MusicList/Scroll/Content/Music";
         int old = Game.o.clipNo, k = (old + 1) % 3;
-        Do("call GameUi.ToggleMusicList");
+        Do("tap Canvas/GamePlay/Music");
         Assert.True(Active("Canvas/MusicList"));
         Do("tap " + list + k);
         Assert.False(Active("Canvas/MusicList"));
@@ -263,12 +263,12 @@ public class GameTests : GameTest
         Do("wait 1");
         Assert.InRange(Game.o.audio.volume, 0.6f, 0.65f);
         Assert.True(Audio.GetRMS() > 0 && Audio.output > 0);
-        Do("call GameUi.SoundBtn");
+        Do("tap Canvas/GamePlay/Sound");
         Assert.True(Game.mute && Game.o.audio.mute);
         Assert.Equal(0f, Audio.GetRMS());
         Assert.Equal("MusicOff", Find<Image>("Canvas/GamePlay/Music").sprite.name);
         Assert.Equal("SoundOn", Find<Image>("Canvas/GamePlay/Sound").sprite.name);
-        Do("call GameUi.SoundBtn");
+        Do("tap Canvas/GamePlay/Sound");
         Assert.Equal("MusicOn", Find<Image>("Canvas/GamePlay/Music").sprite.name);
 
         Restart();
@@ -294,7 +294,7 @@ public class GameTests : GameTest
         Assert.Equal("0", Do("call Recap.state").Trim());
         Assert.True(Close(Game.o.GetPixel(Ax, Ey), Texel(Ax, Ey)) && Close(Game.o.GetPixel(Bx, Ey), Texel(Bx, Ey)));
         Assert.Equal(Color.white, Texel(60, 102));
-        Do("call Recap.UI_Close");
+        Do("tap Canvas/Recap/Close");
         Do("wait 3");
         Assert.True(Inpute.o.enabled && !Active("Canvas/Recap") && Active("Canvas/GamePlay"));
         Assert.True(Close(Graphic.ToGray(Game.o.GetPixel(60, 102)), Texel(60, 102)));
@@ -332,7 +332,7 @@ public class GameTests : GameTest
         Do("tap " + Tile(0));
         Do("touch " + At(Ax, Ey));
         string history = History;
-        Do("call GameUi.BackBtn");
+        Do("tap Canvas/GamePlay/Back");
         Assert.False(Active("Canvas/GamePlay"));
         Do("wait 7");
         Assert.Equal(0, Application.loadedLevel);
@@ -378,15 +378,18 @@ public class GameTests : GameTest
         string ui = Do("call Log.UI");
         Assert.Contains("\no - note one, , Log", ui);
         Assert.Contains("\no - note two, , Warning", ui);
-        Assert.Equal("0", Do("call Log.color").Trim());
         Assert.Equal(Color.black, GUI.color);
+        Do("touch 75,1895");
+        Assert.DoesNotContain("note one", Do("call Log.UI"));
+        Do("touch 175,1895");
+        Assert.Equal(Color.white, GUI.color);
     }
 
     [Fact]
     public void Spinner()
     {
         Open();
-        Do("call GameUi.BackBtn");
+        Do("tap Canvas/GamePlay/Back");
         for (int k = 0; k < 100 && !Active("Canvas/Loading"); k++)
             Do("wait 0.1");
         Transform icon = Host.Find("Canvas/Loading/Icon");

@@ -131,7 +131,7 @@ public abstract class GameTest : IDisposable
     protected void OpenGame(string thumbnail = "Canvas/Menu/Categories/Content/#1/Strip/#0")
     {
         Do("tap " + thumbnail);
-        Do("call PictureUI.StartColoring");
+        Do("tap Canvas/Picture/Start");
         Do("wait 8");
         Assert.Equal(1, Application.loadedLevel);
     }

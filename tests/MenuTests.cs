@@ -89,6 +89,10 @@ public class MenuTests : GameTest
         Assert.Equal("NewsFeed", Txt(Note + "Notice/Title"));
         Assert.Equal(Titles[4], Txt(Rows + "1/Title"));
         Assert.Equal(Titles[5], Txt(Rows + "2/Title"));
+        // Leaving the app pauses it, which saves the stats: the next start is the second, no first start.
+        host.Run(new StringReader("quit"));
+        Restart();
+        Assert.Equal(2, Database.o.gameOpened);
     }
 
     [Fact]
@@ -167,7 +171,7 @@ public class MenuTests : GameTest
         Assert.Equal(2, Host.Find("Canvas/Menu/Pictures/Content").childCount);
         for (int s = 0; s < 3; s++)
             Same("4-" + s + ".png", Spr(Grid + "1/#" + s + "/Picture").texture);
-        Do("call MainUI.UI_Back");
+        Do("tap Canvas/Menu/Pictures/Content/Toolbar/Back");
         Do("wait 1");
         Assert.False(Active("Canvas/Menu/Pictures"));
         Same("4-2.png", Spr(Rows + "1/Strip/#2/Picture").texture);
@@ -187,7 +191,7 @@ public class MenuTests : GameTest
         Same("4-0.png", Spr("Canvas/Picture/Image").texture);
         Assert.Equal("Unfavorite", Spr("Canvas/Picture/Favorite").name);
         Assert.False(Active("Canvas/Picture/Unlock") || Active("Canvas/Picture/BuyTrigger") || Active("Canvas/Picture/Rotate"));
-        Do("call PictureUI.Close");
+        Do("tap Canvas/Picture/Close");
         Assert.False(Active("Canvas/Picture"));
         Do("tap " + Rows + "2/Strip/#1");
         Assert.True(Active("Canvas/Picture/Unlock") && Active("Canvas/Picture/BuyTrigger"));
@@ -198,10 +202,10 @@ public class MenuTests : GameTest
     {
         Start();
         Do("tap " + Rows + "1/Strip/#0");
-        Do("call PictureUI.ToggleFavorite");
+        Do("tap Canvas/Picture/Favorite");
         Assert.Equal("Favorite", Spr("Canvas/Picture/Favorite").name);
         Assert.Equal((1, 4, 0), (PlayerPrefs.GetInt("0PicturesCount"), PlayerPrefs.GetInt("0PictureCatNo0"), PlayerPrefs.GetInt("0PicturePicNo0")));
-        Do("call PictureUI.Close");
+        Do("tap Canvas/Picture/Close");
         Open("Canvas/Menu/TopBar/Library");
         Same("4-0.png", Spr(Rows + "1/Strip/#0/Picture").texture);
         Open(Rows + "1/SeeMore");
@@ -215,7 +219,7 @@ public class MenuTests : GameTest
         Assert.Equal("Unfavorite2", Spr(slot + "Favorite/Icon").name);
         Assert.Empty(Database.o.categories[0].indexes);
         Assert.Equal(0, PlayerPrefs.GetInt("0PicturesCount"));
-        Do("call MainUI.UI_Back");
+        Do("tap Canvas/Menu/Pictures/Content/Toolbar/Back");
         Do("wait 0.5");
         AssertRow(1, 0, 0);
     }
@@ -270,7 +274,7 @@ public class MenuTests : GameTest
         Do("call Database.AddOrRemovePicture 2 1 0 true");
         Do("tap " + Grid + "1/#0");
         Assert.True(Active("Canvas/Picture/Rotate"));
-        Do("call PictureUI.RotateImage");
+        Do("tap Canvas/Picture/Rotate");
         Texture2D after = Tex("1-0c.png");
         foreach ((int i, int j) in new[] { (0, 0), (N - 1, 0), (0, N - 1), (N - 1, N - 1), (10, 200) })
             Assert.Equal(before.GetPixel(N - 1 - j, i), after.GetPixel(i, j));
@@ -289,14 +293,14 @@ public class MenuTests : GameTest
         Assert.True(Active(thumb + "/Lock"));
         Assert.False(Active(Rows + "2/Strip/#0/Lock"));
         Do("tap " + thumb);
-        Do("call PictureUI.Unlock");
+        Do("tap Canvas/Picture/Unlock");
         Assert.True(Active("Canvas/Purchase"));
-        Do("call PictureUI.PurchaseAllImages");
+        Do("tap Canvas/Purchase/BuyAll");
         Assert.False(Database.o.purchased);
         Assert.Contains(log, l => l.StartsWith("OnPurchaseFailed"));
         Do("call Purchaser.RestorePurchases");
         Assert.Contains(log, l => l.StartsWith("RestorePurchases FAIL. Not supported"));
-        Do("call AdManager.ShowRewarded");
+        Do("tap Canvas/Purchase/Watch");
         Assert.Equal(0, PlayerPrefs.GetInt("5-1lock", 2));
         Assert.False(Active(thumb + "/Lock") || Active("Canvas/Picture/Unlock"));
         Assert.True(Active("Canvas/Menu/TopBar/Purchase"));
@@ -314,14 +318,14 @@ public class MenuTests : GameTest
     {
         Start();
         Do("tap " + Rows + "1/Strip/#0");
-        Do("call PictureUI.ToggleFavorite");
-        Do("call PictureUI.Close");
+        Do("tap Canvas/Picture/Favorite");
+        Do("tap Canvas/Picture/Close");
         PlayerPrefs.SetString("4-0coloringorder", ",5,5,1");
-        Do("call NotificationUI.UI_Close");
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Close");
+        Do("tap " + Note + "Close");
         Do("tap Canvas/Menu/TopBar/Settings");
         Find<Slider>("Canvas/Settings/Resolution").value = 2;
-        Do("call MainUI.UI_SetResolution");
+        Do("tap Canvas/Settings/Apply");
         Assert.Equal("Wait...", Txt(Note + "Notice/Title"));
         Do("wait 1");
         Assert.False(Active("Canvas/Notification"));
@@ -350,9 +354,9 @@ public class MenuTests : GameTest
         Assert.Equal(("NewsFeed", Server.Notices[0].Message), (Txt(Note + "Notice/Title"), Txt(Note + "Notice/Body/Message")));
         Do("tap " + Note + "Notice/Body");
         Assert.Contains("OpenURL " + Server.Notices[0].Message.Split(' ').First(w => w.StartsWith("http")), log);
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Close");
         Assert.Equal(("Reply", Server.Notices[1].Message), (Txt(Note + "Notice/Title"), Txt(Note + "Notice/Body/Message")));
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Notice/Ok");
         Assert.False(Active("Canvas/Notification"));
         Until(() => Server.Viewed.Keys.Count(k => k.Id == id) == 2);
         Do("call NotificationUI.CheckNotificationsFromServer");
@@ -364,8 +368,8 @@ public class MenuTests : GameTest
     public void Job14_FeedbackAskedByCounterSentAndAnswered()
     {
         Start();
-        Do("call NotificationUI.UI_Close");
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Close");
+        Do("tap " + Note + "Close");
         PlayerPrefs.SetInt("AskFeedbackCounter", 1);
         Do("call NotificationUI.DecrementFeedbackCounter");
         Do("call NotificationUI.AskForFeedback");
@@ -389,7 +393,7 @@ public class MenuTests : GameTest
         Assert.StartsWith("Error!", Txt(Note + "Notice/Body/Message"));
         Assert.Equal(big, input.text);
         Assert.DoesNotContain(Server.Feedback, f => f.Id == Database.o.id);
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Close");
         PlayerPrefs.SetInt("AskFeedbackCounter", -99);
         Do("call NotificationUI.AskForFeedback");
         Do("tap " + Note + "Ask/Feedback");
@@ -399,11 +403,14 @@ public class MenuTests : GameTest
         Assert.StartsWith("Thank you", Txt(Note + "Notice/Body/Message"));
         Assert.Equal("", input.text);
         Assert.False(send.interactable);
-        Do("call MainUI.UI_OpenAppLink");
+        Do("tap " + Note + "Close");
+        PlayerPrefs.SetInt("AskFeedbackCounter", -99);
+        Do("call NotificationUI.AskForFeedback");
+        Do("tap " + Note + "Ask/Rate");
         Assert.True(Database.o.feedbacked);
         Assert.Equal(1, PlayerPrefs.GetInt("Feedbacked"));
         Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=" + Application.identifier, log);
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Close");
         PlayerPrefs.SetInt("AskFeedbackCounter", -99);
         Do("call NotificationUI.AskForFeedback");
         Assert.False(Active("Canvas/Notification"));
@@ -446,7 +453,7 @@ public class MenuTests : GameTest
         Swipe(300, 900);
         Do("wait 1");
         Assert.Equal(0f, bar.value);
-        Do("call BannerUI.UI_OpenHomePage");
+        Do("tap Canvas/Menu/Banners/Home");
         Assert.Contains(log, l => l.StartsWith("OpenURL https://play.google.com/store/apps/dev?id="));
     }
 
@@ -494,7 +501,7 @@ public class MenuTests : GameTest
     {
         Start();
         Do("tap " + Rows + "1/Strip/#0");
-        Do("call PictureUI.ToggleFavorite");
+        Do("tap Canvas/Picture/Favorite");
         Do("pause");
         int id = Database.o.id;
         Until(() => Server.Stats.TryGetValue(id, out string s) && s == Database.o.ToStatsString());
@@ -509,7 +516,7 @@ public class MenuTests : GameTest
     {
         Start();
         Do("tap " + Rows + "2/Strip/#0");
-        Do("call PictureUI.StartColoring");
+        Do("tap Canvas/Picture/Start");
         Assert.True(Active("Canvas/Loading"));
         Do("wait 2");
         Assert.Equal(1, Application.loadedLevel);
@@ -526,7 +533,7 @@ public class MenuTests : GameTest
         Start();
         OpenGame();
         PaintOneBox();
-        Do("call GameUi.BackBtn");
+        Do("tap Canvas/GamePlay/Back");
         Do("wait 7");
         Open("Canvas/Menu/TopBar/Library");
         Open(Rows + "3/SeeMore");
@@ -535,7 +542,7 @@ public class MenuTests : GameTest
         Same("4-0.png", Graphic.GrayScaleTexture(Tex("4-0c.png")));
         Assert.Empty(Database.o.categories[2].indexes);
         Assert.Equal("", PlayerPrefs.GetString("4-0coloringorder"));
-        Do("call MainUI.UI_Back");
+        Do("tap Canvas/Menu/Pictures/Content/Toolbar/Back");
         Open("Canvas/Menu/TopBar/Home");
         OpenGame();
         Assert.Equal(0, Picture.o.filledBoxes);
@@ -551,11 +558,11 @@ public class MenuTests : GameTest
     {
         Start();
         int id = Database.o.id;
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Close");
         Until(() => Server.Viewed.ContainsKey((id, 1)));
         Assert.Equal("Reply", Txt(Note + "Notice/Title"));
         Assert.False(Server.Viewed.ContainsKey((id, 2)));
-        Do("call NotificationUI.UI_Close");
+        Do("tap " + Note + "Close");
         Until(() => Server.Viewed.ContainsKey((id, 2)));
     }
 }

@@ -123,7 +123,10 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static Color color = Color.white;
-		public static bool Button(Rect position, string text) => false;
+		// Pressed in the frame in which a touch begins inside it (GUI rectangles count y from the top).
+		public static bool Button(Rect position, string text) => Engine.touches.Any(t => t.phase == TouchPhase.Began
+			&& t.position.x >= position.x && t.position.x < position.x + position.width
+			&& Engine.ScreenHeight - t.position.y >= position.y && Engine.ScreenHeight - t.position.y < position.y + position.height);
 	}
 
 	public static class GUILayout
