@@ -131,9 +131,9 @@ public class AdManager : MonoBehaviour
 
     public void Save()
     {
-        for (int i = 0; i < adList.Count; i++)
-        { adList[i].Save(); }
-
+        unity.Save();
+        admob.Save();
+        facebook.Save();
         customAd.Save();
 
         Database.o.SaveApplication();

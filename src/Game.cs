@@ -50,9 +50,6 @@ public class Game : MonoBehaviour {
 		audio.Pause ();
 		StartCoroutine (Code.WaitAndCall (delegate(bool flag) {
 			Picture.o.Load ();
-			if(Picture.o.filledBoxes >= Picture.o.totalBoxes){
-				Recap.o.UI_Open();
-			}
 
 			if(!Database.o.purchased){
 				LoadAds();
@@ -66,6 +63,9 @@ public class Game : MonoBehaviour {
 				Inpute.o.enabled = true;
 				o.FadeAudio(0);
 				tutorial.Show ();
+				if(Picture.o.filledBoxes >= Picture.o.totalBoxes){
+					Recap.o.UI_Open();
+				}
 			}));
 		}, 0f));
 		Database.o.imageOpened++;
@@ -137,8 +137,9 @@ public class Game : MonoBehaviour {
 			if (colorno == -999) {
 				// The palette is split into noOfAds bands, with one random color per band. With 10
 				// numbers the bands are [0,3), [3,5), [5,8) and [8,10). -999 means unpicked, and
-				// negative picks are not shown.
-				colorno = Random.Range (Mathf.CeilToInt (1f * i * Picture.o.numbers.Count / noOfAds), Mathf.CeilToInt (1f * (i + 1) * Picture.o.numbers.Count / noOfAds));
+				// negative picks (-1 for a band with no color) are not shown.
+				int lower = Mathf.CeilToInt (1f * i * Picture.o.numbers.Count / noOfAds), upper = Mathf.CeilToInt (1f * (i + 1) * Picture.o.numbers.Count / noOfAds);
+				colorno = lower < upper ? Random.Range (lower, upper) : -1;
 				PlayerPrefs.SetInt (categoryNo + "-" + pictureNo + "colorAdNo" + i, colorno);
 			}
 			if (colorno >= 0) {

@@ -356,6 +356,27 @@ public class MainUI : MonoBehaviour
                     File.Replace(path + lastPicNo + "c" + ".png", path + picNo + "c" + ".png", path + "temp" + ".png");
                     File.Replace(path + lastPicNo + ".png", path + picNo + ".png", path + "temp" + ".png");
                     File.Delete(path + "temp" + ".png");
+                    // Its list entries and saved keys move with its files.
+                    string from = 1 + "-" + lastPicNo, to = 1 + "-" + picNo;
+                    foreach (int k in new[] { 0, 2, 3 })
+                        if (Database.o.categories[k].indexes.Contains(new Vector2Int(1, lastPicNo)))
+                        {
+                            Database.o.AddOrRemovePicture(k, 1, lastPicNo, false);
+                            Database.o.AddOrRemovePicture(k, 1, picNo, true);
+                        }
+                    PlayerPrefs.SetString(to + "coloringorder", PlayerPrefs.GetString(from + "coloringorder"));
+                    PlayerPrefs.SetString(from + "coloringorder", string.Empty);
+                    PlayerPrefs.SetFloat(to + "progress", PlayerPrefs.GetFloat(from + "progress"));
+                    PlayerPrefs.DeleteKey(from + "progress");
+                    for (int j = 0; j < Game.noOfAds; j++)
+                    {
+                        PlayerPrefs.SetInt(to + "colorAdNo" + j, PlayerPrefs.GetInt(from + "colorAdNo" + j, -999));
+                        PlayerPrefs.SetInt(from + "colorAdNo" + j, -999);
+                    }
+                    PlayerPrefs.DeleteKey(to + "audio");
+                    if (PlayerPrefs.HasKey(from + "audio"))
+                        PlayerPrefs.SetInt(to + "audio", PlayerPrefs.GetInt(from + "audio"));
+                    PlayerPrefs.DeleteKey(from + "audio");
                 }
             }
             else //Color or Lock remove: the grey working copy is made again from the colour copy
@@ -369,13 +390,13 @@ public class MainUI : MonoBehaviour
                 panel.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>(!removeFav ? "Images/Favorite2" : "Images/Unfavorite2");
         }
         Database.o.AddOrRemovePicture(index, catNo, picNo, !removeFav);
-        // The panel shrinks away unless a photo is only being favourited; category 1 is reloaded
-        // afterwards to renumber its slots.
+        // The panel shrinks away unless a photo is only being favourited; after a delete My Photos
+        // is reloaded to renumber its slots.
         if (
             picturesPanel.activeSelf &&
             !isHome &&
             (catNo != 1 || index != 0))
-            StartCoroutine(Code.ScaleObj(panel, Vector2.zero, (flag) => { if (catNo == 1) OpenCategory(1); }, 2));
+            StartCoroutine(Code.ScaleObj(panel, Vector2.zero, (flag) => { if (index == 1) OpenCategory(1); }, 2));
     }
 
     public void UI_ShowFavorites(Image img)

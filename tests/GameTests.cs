@@ -110,6 +110,11 @@ public class GameTests : GameTest
         Assert.All(Enumerable.Range(0, 5), k => Assert.True(Host.Find(Tile(k) + "/Tick").gameObject.activeSelf));
         Assert.True(Active("Canvas/Recap"));
         Assert.False(Active("Canvas/GamePlay"));
+        // The recap opens after the opening transition, so its replay goes on, with input off.
+        string at = Do("call Recap.i");
+        Do("wait 1");
+        Assert.NotEqual(at, Do("call Recap.i"));
+        Assert.False(Inpute.o.enabled);
     }
 
     [Fact]

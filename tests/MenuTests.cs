@@ -231,6 +231,9 @@ public class MenuTests : GameTest
         Import(8, 4, (x, y) => Color.red);
         Import(8, 4, (x, y) => Color.blue);
         byte[] last = File.ReadAllBytes(DataFile("1-1c.png")), lastGrey = File.ReadAllBytes(DataFile("1-1.png"));
+        PlayerPrefs.SetString("1-1coloringorder", ",5,5,1");
+        PlayerPrefs.SetInt("1-1audio", 2);
+        Do("call Database.AddOrRemovePicture 2 1 1 true");
         Do("tap " + Grid + "0/Trash");
         Assert.Equal("TrashPress", Spr(Grid + "0/Trash").name);
         Open(Grid + "1/#0/Trash", "1");
@@ -240,6 +243,19 @@ public class MenuTests : GameTest
         Assert.Equal(1, Database.o.categories[1].picsCount);
         Same("1-0.png", Spr(Grid + "1/#0/Picture").texture);
         Assert.Equal("Plus", Spr(Grid + "1/#1/Picture").name);
+        // Its list entry and saved keys moved with it.
+        Assert.Equal(new Vector2Int(1, 0), Assert.Single(Database.o.categories[2].indexes));
+        Assert.Equal((",5,5,1", 2, ""), (PlayerPrefs.GetString("1-0coloringorder"), PlayerPrefs.GetInt("1-0audio"), PlayerPrefs.GetString("1-1coloringorder")));
+        Assert.False(PlayerPrefs.HasKey("1-1audio"));
+        // A reset from the Coloring list stays in that list.
+        Do("tap Canvas/Menu/Pictures/Content/Toolbar/Back");
+        Open("Canvas/Menu/TopBar/Library");
+        Open(Rows + "3/SeeMore");
+        Do("tap " + Grid + "0/Trash");
+        Open(Grid + "1/#0/Trash", "1");
+        Assert.Equal(Titles[2], Txt(Grid + "0/Title"));
+        Open("Canvas/Menu/Pictures/Content/Toolbar/Back");
+        Open(Rows + "2/SeeMore");
         // The last photo itself goes with its files.
         Do("tap " + Grid + "0/Trash");
         Open(Grid + "1/#0/Trash", "1");
@@ -462,11 +478,13 @@ public class MenuTests : GameTest
     {
         Start();
         PlayerPrefs.SetInt("UnityAdEnable", 0);
+        PlayerPrefs.SetInt("FacebookAdEnable", 1);
         PlayerPrefs.SetString("CustomAds", "9\tgone\thttps://example.com");
         foreach (string file in Directory.GetFiles(data, "Ad*.png"))
             File.Delete(file);
         Restart();
         Assert.False(AdManager.o.unity.enable);
+        Assert.True(AdManager.o.facebook.enable);
         Assert.Equal("9", AdManager.o.customAd.ads.Single().id);
         Do("wait 2");
         WWW www = new WWW(Web.AdManagerUrl, new WWWForm());

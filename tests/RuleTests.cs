@@ -361,6 +361,12 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { false, false, false, true, false }, AdMarks());
         Game.o.LoadAds();
         Assert.Equal(new[] { false, false, false, true, false }, AdMarks());
+        // Two colours: bands [0,1), [1,1), [1,2), [2,2); an empty band gets no ad colour.
+        Picture.o.numbers.RemoveRange(2, 3);
+        for (int i = 0; i < 4; i++)
+            PlayerPrefs.SetInt("4-0colorAdNo" + i, -999);
+        Game.o.LoadAds();
+        Assert.Equal(new[] { 0, -1, 1, -1 }, Enumerable.Range(0, 4).Select(i => P("4-0colorAdNo" + i)));
     }
 
     [Fact]

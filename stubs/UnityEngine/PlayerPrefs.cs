@@ -39,6 +39,8 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) => Set(key, value);
 		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
+		public static bool HasKey(string key) => Prefs.ContainsKey(key);
+		public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
 
 		public static void Save()
 		{
