@@ -113,7 +113,7 @@ public class Database : ScriptableObject {
 
 
 
-		// SetPicturesCount above also appends view positions. Clearing after it leaves exactly one
+		// SetPicturesCount above also fills the view positions; they are read once more here, one
 		// entry per category.
 		viewPositions.Clear ();
 
@@ -267,6 +267,7 @@ public class Database : ScriptableObject {
 	}
 
 	public void SetPicturesCount(){
+		viewPositions.Clear ();
 		for (int i = 0; i < categories.Length; i++) {
 			
 			if (i == 0 || i == 2 || i == 3) {

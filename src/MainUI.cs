@@ -105,6 +105,8 @@ public class MainUI : MonoBehaviour
     {
         NotificationUI.o.AddToShowQueue(new Notification(-1, "While we're getting things ready for you.", "Wait..."));
         Code.ClearChilds(categoryContents);
+        if (routineSwitch != null)
+            StopCoroutine(routineSwitch);
         Database.o.DeleteAllProgress();
         Database.o.SetAppResoultion((int)resolutionSlider.value + 1);
         if (Picture.o)

@@ -131,6 +131,8 @@ public class Web
 				
 				callback(players,true);
 			}
+			else
+				callback(new PlayerObj[0],true);
         }
         else
         {
@@ -209,7 +211,7 @@ public class Web
 
 	
 
-	public static IEnumerator DownloadImage(string imgUrl,Sprite sprite) 
+	public static IEnumerator DownloadImage(string imgUrl,Action<Sprite> callback) 
 	{
 		WWW www = new WWW(imgUrl.Replace(" ","%20"));
 		yield return www;
@@ -218,7 +220,7 @@ public class Web
 		{
 		    Texture2D tex = www.texture;
 
-		    sprite = Sprite.Create(tex,new Rect(0,0,tex.width,tex.height),new Vector2(0.5f,0.5f));
+		    callback(Sprite.Create(tex,new Rect(0,0,tex.width,tex.height),new Vector2(0.5f,0.5f)));
 		}
 		else
 		    Debug.Log(ImagesFolder + imgUrl + "---" + string.Format("An error occurred while getting the image: {0}", www.error));

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -419,5 +420,13 @@ public class GameTests : GameTest
         Do("call Web.DeleteInfo");
         Do("wait 0.5");
         Assert.False(Server.Devices.ContainsKey(id));
+        // No players: the callback still answers, with an empty list.
+        Server.Stats.Clear();
+        Server.Devices.Clear();
+        Assert.Equal("callback [], True", Do("call Web.GetData").Trim());
+        Sprite image = null;
+        MainUI.o.StartCoroutine(Web.DownloadImage(Web.ImagesFolder + "4-2.jpg", sprite => image = sprite));
+        Do("wait 0.1");
+        Assert.Equal(Graphic.LoadTexture(Path.Combine(Server.DataFolder, "projects", "colorbynumber", "pictures", "4-2.jpg")).width, image.texture.width);
     }
 }

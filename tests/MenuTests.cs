@@ -89,6 +89,7 @@ public class MenuTests : GameTest
         Assert.Equal("NewsFeed", Txt(Note + "Notice/Title"));
         Assert.Equal(Titles[4], Txt(Rows + "1/Title"));
         Assert.Equal(Titles[5], Txt(Rows + "2/Title"));
+        Assert.Equal(Database.o.categories.Length, Database.o.viewPositions.Count);
         // Leaving the app pauses it, which saves the stats: the next start is the second, no first start.
         host.Run(new StringReader("quit"));
         Restart();
@@ -341,6 +342,8 @@ public class MenuTests : GameTest
         Do("tap " + Note + "Close");
         Do("tap Canvas/Menu/TopBar/Settings");
         Find<Slider>("Canvas/Settings/Resolution").value = 2;
+        // Applied while the category rows are still loading: the old loader stops.
+        Do("call MainUI.SwitchMode true");
         Do("tap Canvas/Settings/Apply");
         Assert.Equal("Wait...", Txt(Note + "Notice/Title"));
         Do("wait 1");
@@ -359,6 +362,7 @@ public class MenuTests : GameTest
         Assert.Equal("", PlayerPrefs.GetString("4-0coloringorder"));
         Assert.Empty(Database.o.categories[0].indexes);
         Assert.Equal(Titles[4], Txt(Rows + "1/Title"));
+        Assert.Equal(3, Host.Find("Canvas/Menu/Categories/Content").childCount);
     }
 
     [Fact]
