@@ -66,7 +66,7 @@ public class GameUi : MonoBehaviour {
 		Game.mute = !Game.mute;
 		Game.o.audio.mute = Game.mute;
 		musicBtn.sprite = Resources.Load<Sprite>(Game.mute ? "Images/MusicOff" : "Images/MusicOn");
-		soundBtn.sprite = Resources.Load<Sprite>(Game.mute ? "Images/SoundOn" : "Images/SoundOff");
+		soundBtn.sprite = Resources.Load<Sprite>(Game.mute ? "Images/SoundOff" : "Images/SoundOn");
 		musicList.SetActive (false);
 	}
 

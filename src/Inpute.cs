@@ -127,7 +127,7 @@ public class Inpute : MonoBehaviour
     {
         Vector2Int pixel = Maths.WorldToImagePixel(mousePosition, picture.position, Picture.SCREEN_SIZE.x * picture.localScale.x,
             Picture.IMAGE_PIXELS);
-        if (pixel.x > 0 && pixel.x < Picture.IMAGE_PIXELS && pixel.y > 0 && pixel.y < Picture.IMAGE_PIXELS)
+        if (pixel.x >= 0 && pixel.x < Picture.IMAGE_PIXELS && pixel.y >= 0 && pixel.y < Picture.IMAGE_PIXELS)
         {
             // Box numbers may be negative. The absolute value gives the colour number either way.
             int selectedColor = Mathf.Abs(Picture.o.boxNo[pixel.x, pixel.y]);

@@ -19,6 +19,10 @@ public class Log : MonoBehaviour {
 		Application.logMessageReceived += Application_logMessageReceived;
 	}
 
+	private void OnDestroy() {
+		Application.logMessageReceived -= Application_logMessageReceived;
+	}
+
 	void Application_logMessageReceived (string condition, string stackTrace, LogType type) {
 		UI += "\no - " + string.Format ("{0}, {1}, {2}", condition, stackTrace, type);
 	}

@@ -282,6 +282,7 @@ public class MainUI : MonoBehaviour
                         {
                             Debug.Log(string.Format("An error occurred while getting the imgae: {0}", www.error));
                         }
+                        www.Dispose();
                     }
                     // The last slot of category 1 always shows the plus image.
                     LoadPicturePanel(row.GetChild(no), openedCategory == 1 && picNo >= length - 1 ? plusImg : icon, picNo);

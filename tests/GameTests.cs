@@ -273,7 +273,7 @@ public class GameTests : GameTest
         Assert.True(Game.mute && Game.o.audio.mute);
         Assert.Equal(0f, Audio.GetRMS());
         Assert.Equal("MusicOff", Find<Image>("Canvas/GamePlay/Music").sprite.name);
-        Assert.Equal("SoundOn", Find<Image>("Canvas/GamePlay/Sound").sprite.name);
+        Assert.Equal("SoundOff", Find<Image>("Canvas/GamePlay/Sound").sprite.name);
         Do("tap Canvas/GamePlay/Sound");
         Assert.Equal("MusicOn", Find<Image>("Canvas/GamePlay/Music").sprite.name);
 

@@ -28,7 +28,9 @@ namespace Kakera
             string url = "file://" + path;
             WWW www = new WWW(url);
             yield return www;
-            MainUI.o.SaveGalleryTexture(Graphic.ResizeCropTexture(www.texture,Picture.IMAGE_PIXELS,Picture.IMAGE_PIXELS));
+            if (string.IsNullOrEmpty(www.error))
+                MainUI.o.SaveGalleryTexture(Graphic.ResizeCropTexture(www.texture,Picture.IMAGE_PIXELS,Picture.IMAGE_PIXELS));
+            www.Dispose();
         }       
     }
 }

@@ -150,7 +150,7 @@ namespace UnityEngine
 			objects.Add(go);
 		}
 
-		internal sealed class Hooks { public MethodInfo awake, start, update, gui, pause, focus; }
+		internal sealed class Hooks { public MethodInfo awake, start, update, gui, pause, focus, destroy; }
 		static readonly Dictionary<Type, Hooks> hooks = new Dictionary<Type, Hooks>();
 		internal static Hooks HooksOf(Type type)
 		{
@@ -167,7 +167,7 @@ namespace UnityEngine
 			return hooks[type] = new Hooks
 			{
 				awake = find("Awake"), start = find("Start"), update = find("Update"), gui = find("OnGUI"),
-				pause = find("OnApplicationPause", typeof(bool)), focus = find("OnApplicationFocus", typeof(bool))
+				pause = find("OnApplicationPause", typeof(bool)), focus = find("OnApplicationFocus", typeof(bool)), destroy = find("OnDestroy")
 			};
 		}
 
@@ -207,7 +207,7 @@ namespace UnityEngine
 				go.transform.parentT?.children.Remove(go.transform);
 			}
 			else if (o is Transform) { Debug.LogError("Destroying the transform component is not permitted."); return; }
-			else if (o is Component c) { c.destroyed = true; c.go.components.Remove(c); }
+			else if (o is Component c) { Gone(c); c.go.components.Remove(c); }
 			else o.destroyed = true;
 			StopInactiveCoroutines();
 		}
@@ -215,8 +215,15 @@ namespace UnityEngine
 		static void KillTree(GameObject go)
 		{
 			go.destroyed = true;
-			foreach (var c in go.components) c.destroyed = true;
+			foreach (var c in go.components.ToArray()) Gone(c);
 			foreach (var child in go.transform.children) KillTree(child.go);
+		}
+
+		// OnDestroy runs on scripts that were awoken, as in Unity.
+		static void Gone(Component c)
+		{
+			if (c is MonoBehaviour mb && mb.awoken) Call(mb, HooksOf(mb.GetType()).destroy, null);
+			c.destroyed = true;
 		}
 
 		// ---- coroutines

@@ -15,7 +15,7 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 	}
 
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 		static readonly TimeSpan limit = TimeSpan.FromSeconds(20);
@@ -68,6 +68,8 @@ namespace UnityEngine
 		}
 
 		public bool isDone => finished;
+		// Lets the response bytes go, as Unity releases the request's native buffers.
+		public void Dispose() { lock (gate) data = new byte[0]; }
 		public string error { get { lock (gate) return err; } }
 		public byte[] bytes { get { lock (gate) return data; } }
 		public string text
