@@ -53,6 +53,7 @@ public class CustomAd
             }
             else
                 Debug.Log("An error occurred while getting the ad image: " + www.error);
+            www.Dispose();
         }
     }
 
