@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The menu jobs (1-18 of JOBS.md) as a user runs them on scene 0.</summary>
+/// <summary>The menu, scene 0, as a user runs it.</summary>
 public class MenuTests : GameTest
 {
     const string Rows = "Canvas/Menu/Categories/Content/#", Grid = "Canvas/Menu/Pictures/Content/#", Note = "Canvas/Notification/Panel/";
@@ -72,7 +72,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job01_FirstStartSavesPicturesMaskPortionsAndListsRows()
+    public void FirstStartSavesPicturesMaskPortionsAndListsRows()
     {
         Start(true);
         foreach (string name in BuiltIn)
@@ -97,7 +97,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job02_RegisterKeepsServerIdCategoriesAndLockedList()
+    public void RegisterKeepsServerIdCategoriesAndLockedList()
     {
         Start();
         int old = PlayerPrefs.GetInt("ID");
@@ -118,7 +118,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job03_CheckUpdatesCountsPicturesOnlyTheServerHas()
+    public void CheckUpdatesCountsPicturesOnlyTheServerHas()
     {
         Start();
         int local = BuiltIn.Count(p => p.StartsWith("4-"));
@@ -145,7 +145,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job04_BrowseHomeAndLibraryViews()
+    public void BrowseHomeAndLibraryViews()
     {
         Start();
         AssertRow(1, 4, BuiltIn.Count(p => p.StartsWith("4-")));
@@ -160,7 +160,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job05_OpenCategoryDownloadsMissingPictureAndGoesBack()
+    public void OpenCategoryDownloadsMissingPictureAndGoesBack()
     {
         Start();
         Do("wait 2");
@@ -183,7 +183,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job06_PicturePanelShowsImageFavouriteAndLock()
+    public void PicturePanelShowsImageFavouriteAndLock()
     {
         Start();
         Do("tap " + Rows + "1/Strip/#0");
@@ -199,7 +199,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job07_FavouritesListAndItsButtons()
+    public void FavouritesListAndItsButtons()
     {
         Start();
         Do("tap " + Rows + "1/Strip/#0");
@@ -226,7 +226,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job08_TrashMovesLastPhotoIntoTheFreedSlot()
+    public void TrashMovesLastPhotoIntoTheFreedSlot()
     {
         Start();
         Import(8, 4, (x, y) => Color.red);
@@ -265,7 +265,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job09_ImportedPhotoIsCroppedAndShownInMyPhotos()
+    public void ImportedPhotoIsCroppedAndShownInMyPhotos()
     {
         Start();
         Import(90, 30, Quadrants);
@@ -282,7 +282,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job10_RotateTurnsPhotoAQuarterAndClearsItsHistory()
+    public void RotateTurnsPhotoAQuarterAndClearsItsHistory()
     {
         Start();
         Import(90, 30, Quadrants);
@@ -303,7 +303,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job11_LockedPictureUnlocksByRewardOrApprovedPurchase()
+    public void LockedPictureUnlocksByRewardOrApprovedPurchase()
     {
         Start();
         string thumb = Rows + "2/Strip/#1";
@@ -331,7 +331,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job12_ResolutionChangeWipesProgressAndRemakesPictures()
+    public void ResolutionChangeWipesProgressAndRemakesPictures()
     {
         Start();
         Do("tap " + Rows + "1/Strip/#0");
@@ -366,7 +366,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job13_ServerNoticesShowInTurnOpenLinksAndAreNotSentAgain()
+    public void ServerNoticesShowInTurnOpenLinksAndAreNotSentAgain()
     {
         Start();
         int id = Database.o.id;
@@ -385,7 +385,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job14_FeedbackAskedByCounterSentAndAnswered()
+    public void FeedbackAskedByCounterSentAndAnswered()
     {
         Start();
         Do("tap " + Note + "Close");
@@ -445,7 +445,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job15_BannersShowFourAdsAdvanceSwipeAndCountClicks()
+    public void BannersShowFourAdsAdvanceSwipeAndCountClicks()
     {
         Start();
         MyAd[] ads = AdManager.o.customAd.ads;
@@ -478,7 +478,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job16_AdsSetupKeepsServerSettingsAndFallsBackToCustomAd()
+    public void AdsSetupKeepsServerSettingsAndFallsBackToCustomAd()
     {
         Start();
         PlayerPrefs.SetInt("UnityAdEnable", 0);
@@ -519,7 +519,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job17_PauseSendsStatsToServer()
+    public void PauseSendsStatsToServer()
     {
         Start();
         Do("tap " + Rows + "1/Strip/#0");
@@ -534,7 +534,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job18_StartColouringLoadsScene1AndMovesCategoryFirst()
+    public void StartColouringLoadsScene1AndMovesCategoryFirst()
     {
         Start();
         Do("tap " + Rows + "2/Strip/#0");
@@ -548,9 +548,8 @@ public class MenuTests : GameTest
         Assert.Equal(Titles[5], Txt(Rows + "1/Title"));
     }
 
-    // Issue 10, slip 2: a reset from the Coloring list made no grey working copy again.
     [Fact]
-    public void Slip2_ResetFromColoringListLeavesGreyCopyThatColoursAgain()
+    public void ResetFromColoringListLeavesGreyCopyThatColoursAgain()
     {
         Start();
         OpenGame();
@@ -574,9 +573,8 @@ public class MenuTests : GameTest
         Assert.True(PlayerPrefs.GetFloat("4-0progress") > 0);
     }
 
-    // Issue 10, slip 3: closing a notice reported the type of the next one.
     [Fact]
-    public void Slip3_ClosingANoticeReportsItsOwnType()
+    public void ClosingANoticeReportsItsOwnType()
     {
         Start();
         int id = Database.o.id;
