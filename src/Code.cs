@@ -45,14 +45,14 @@ public static class Code {
 		if (volume == 0f)
 			audio.Pause ();
 	}
-	public static Transform AddPanel(GameObject panelPrefab, RectTransform content, int positionDelta = 0, bool verticle = true) {
+	public static Transform AddPanel(GameObject panelPrefab, RectTransform content, int positionDelta = 0, bool vertical = true) {
 		RectTransform panel = MonoBehaviour.Instantiate(panelPrefab).GetComponent<RectTransform>();
 		panel.SetParent(content);
 		int index = content.childCount;
-		float width = verticle ? panel.sizeDelta.y : panel.sizeDelta.x;
-		content.sizeDelta = new Vector2(verticle ? content.sizeDelta.x : (index * width) + positionDelta, verticle ? (index * width) + positionDelta : content.sizeDelta.y);
-		panel.anchoredPosition = ((width * -(index - 1)) - positionDelta) * (verticle ? Vector2.up : Vector2.right);
-		panel.sizeDelta = width * (verticle ? Vector2.up : Vector2.right);
+		float width = vertical ? panel.sizeDelta.y : panel.sizeDelta.x;
+		content.sizeDelta = new Vector2(vertical ? content.sizeDelta.x : (index * width) + positionDelta, vertical ? (index * width) + positionDelta : content.sizeDelta.y);
+		panel.anchoredPosition = ((width * -(index - 1)) - positionDelta) * (vertical ? Vector2.up : Vector2.right);
+		panel.sizeDelta = width * (vertical ? Vector2.up : Vector2.right);
 		panel.localScale = Vector3.one;
 		return panel;
 	}

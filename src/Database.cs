@@ -106,7 +106,7 @@ public class Database : ScriptableObject {
 			fact = PlayerPrefs.GetInt ("ResoultionFactor", 6);
 		}
 
-		SetAppResoultion (fact);
+		SetAppResolution (fact);
 
 
 		SetPicturesCount ();
@@ -369,7 +369,7 @@ public class Database : ScriptableObject {
 	/// Expects a factor from 1 to 6, and resolutionModes needs one child per factor in that order.
 	/// Any other factor leaves the sizes unchanged.
 	/// </summary>
-	public void SetAppResoultion(int factor){
+	public void SetAppResolution(int factor){
 
 		/** Factor 6 300(20) **/
 		/** Factor 5 250(25) **/

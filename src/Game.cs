@@ -58,7 +58,7 @@ public class Game : MonoBehaviour {
 			o.loadingIcon.enabled = false;
 			o.audio.Play ();
 			o.FadeAudio (0.2f);
-			StartCoroutine(Transitions.DigonalLines(Picture.portions, Picture.o.content, delegate(bool flag2) {
+			StartCoroutine(Transitions.DiagonalLines(Picture.portions, Picture.o.content, delegate(bool flag2) {
 				GameUi.o.GetComponent <UnityEngine.UI.GraphicRaycaster>().enabled = true;
 				Inpute.o.enabled = true;
 				o.FadeAudio(0);
@@ -108,7 +108,7 @@ public class Game : MonoBehaviour {
 				// Positive boxes are stored gray and negative boxes in source color. Zero leaves
 				// the pixel as it was.
 				if (Picture.o.boxNo [i, j] > 0)
-					working.texture.SetPixel (i, j, Graphic.ToGray2(GetPixel (i, j)));
+					working.texture.SetPixel (i, j, Graphic.ToGrayScale(GetPixel (i, j)));
 				else if (Picture.o.boxNo [i, j] < 0)
 					working.texture.SetPixel (i, j, GetPixel (i, j));
 			}

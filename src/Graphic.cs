@@ -47,7 +47,7 @@ public static class Graphic {
 		Texture2D result = new Texture2D(source.width, source.height);
 		for (int i = 0; i < source.width; i++) {
 			for (int j = 0; j < source.height; j++) {
-				result.SetPixel(i, j, ToGray2(source.GetPixel(i, j)));
+				result.SetPixel(i, j, ToGrayScale(source.GetPixel(i, j)));
 			}
 		}
 		result.Apply();
@@ -55,14 +55,14 @@ public static class Graphic {
 	}
 
 	// The luminance grey of the working image.
-	public static Color ToGray2(Color color) {
+	public static Color ToGrayScale(Color color) {
 		float gray = 0.299f * color.r + 0.587f * color.g + 0.114f * color.b;
 		return new Color(gray, gray, gray, color.a);
 	}
 
 	// A light grey (0.75 to 1), so the black letter reads on every colour.
 	public static Color ToGray(Color color) {
-		float gray = 0.75f + 0.25f * ToGray2(color).r;
+		float gray = 0.75f + 0.25f * ToGrayScale(color).r;
 		return new Color(gray, gray, gray, color.a);
 	}
 

@@ -6,7 +6,7 @@ public class Inpute : MonoBehaviour
     int boxCount;
 
     new Camera camera;
-    Vector2 fistPosition;
+    Vector2 firstPosition;
     Vector2 lastPosition, mousePosition;
 
     Vector2 SCREEN_EXTENT;
@@ -48,7 +48,7 @@ public class Inpute : MonoBehaviour
     {
         input = true;
         boxCount = 0;
-        fistPosition = Input.mousePosition;
+        firstPosition = Input.mousePosition;
     }
 
     public void OnUp()
@@ -56,7 +56,7 @@ public class Inpute : MonoBehaviour
         // Counts as a tap only with at most one finger, when nothing was painted during the
         // gesture, and when the finger moved less than 3 screen pixels (squared distance under 9).
         if (Input.touchCount <= 1 && boxCount == 0)
-            if ((((Vector2)Input.mousePosition) - fistPosition).sqrMagnitude < 9)
+            if ((((Vector2)Input.mousePosition) - firstPosition).sqrMagnitude < 9)
                 SelectColor();
     }
     

@@ -2,15 +2,15 @@ using UnityEngine;
 
 public class Log : MonoBehaviour {
 
-	private string UI;
+	private string logText;
 	private int color;
 	private Color[] colors = new Color[5]{Color.black, Color.white, Color.yellow, Color.red, Color.blue};
 
 	private void OnGUI() {
 		GUI.color = colors [color];
-		GUILayout.Label ("\n\n" + UI);
+		GUILayout.Label ("\n\n" + logText);
 		if (GUI.Button (new Rect (50, 10, 50, 30), "CLear"))
-			UI = string.Empty;
+			logText = string.Empty;
 		if (GUI.Button (new Rect (150, 10, 50, 30), "Color"))
 			color = (color + 1) % colors.Length;
 	}
@@ -24,6 +24,6 @@ public class Log : MonoBehaviour {
 	}
 
 	void Application_logMessageReceived (string condition, string stackTrace, LogType type) {
-		UI += "\no - " + string.Format ("{0}, {1}, {2}", condition, stackTrace, type);
+		logText += "\no - " + string.Format ("{0}, {1}, {2}", condition, stackTrace, type);
 	}
 }

@@ -108,7 +108,7 @@ public class MainUI : MonoBehaviour
         if (routineSwitch != null)
             StopCoroutine(routineSwitch);
         Database.o.DeleteAllProgress();
-        Database.o.SetAppResoultion((int)resolutionSlider.value + 1);
+        Database.o.SetAppResolution((int)resolutionSlider.value + 1);
         if (Picture.o)
             Destroy(Picture.o.gameObject);
         StartCoroutine(SettingUpThings());

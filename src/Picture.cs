@@ -394,12 +394,12 @@ public class Picture : MonoBehaviour
     }
 
     /// <summary>
-    /// With highligtht set, it only plays the click and restarts "Pressed". Otherwise the previous
+    /// With highlight set, it only plays the click and restarts "Pressed". Otherwise the previous
     /// selection's button is set back and the new one pressed.
     /// </summary>
-    public void ButtonPressEffect(int boxNumber, bool highligtht = false)
+    public void ButtonPressEffect(int boxNumber, bool highlight = false)
     {
-        if (highligtht)
+        if (highlight)
         {
             AudioSource.PlayClipAtPoint(Resources.Load<AudioClip>("Sounds/Click"), Vector3.zero);
             Animator anim = GameUi.o.colorContents.GetChild(boxNumber - 1).GetComponent<Animator>();

@@ -7,7 +7,7 @@ using System;
 public static class Transitions
 {
 	static List<Vector2Int> portionList = new List<Vector2Int>();
-	public static IEnumerator DigonalLines(Sprite[,] portions, Transform content,Action<bool> action)
+	public static IEnumerator DiagonalLines(Sprite[,] portions, Transform content,Action<bool> action)
 	{
 		if(portions[Picture.PORTION_DIVS-1,Picture.PORTION_DIVS-1])
 		{

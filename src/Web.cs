@@ -62,11 +62,11 @@ public class Web
 
 		if(!string.IsNullOrEmpty(www.text) && www.text != "null")
 		{
-			JsonData jsonvale = JsonMapper.ToObject(www.text);
+			JsonData jsonValue = JsonMapper.ToObject(www.text);
 
-			if(jsonvale.Count > 0)
+			if(jsonValue.Count > 0)
 			{
-				callback(int.Parse(jsonvale["id"].ToString()), jsonvale["categories"].ToString(),jsonvale["locked"].ToString());
+				callback(int.Parse(jsonValue["id"].ToString()), jsonValue["categories"].ToString(),jsonValue["locked"].ToString());
 			}
 		}
 	}
@@ -84,15 +84,15 @@ public class Web
 
         if(!string.IsNullOrEmpty(www.text) && www.text != "null")
         {
-        	JsonData jsonvale = JsonMapper.ToObject(www.text);
+        	JsonData jsonValue = JsonMapper.ToObject(www.text);
 
-			if(jsonvale.Count > 0)
+			if(jsonValue.Count > 0)
 			{
-				string[] updateID = new string[jsonvale.Count];
+				string[] updateID = new string[jsonValue.Count];
 
-				for(int i = 0; i < jsonvale.Count; i++)
+				for(int i = 0; i < jsonValue.Count; i++)
 				{
-					updateID[i] = jsonvale[i].ToString();
+					updateID[i] = jsonValue[i].ToString();
 				}
 				
 				callback(updateID);
@@ -113,20 +113,20 @@ public class Web
 
         if(!string.IsNullOrEmpty(www.text) && www.text != "null")
         {
-        	JsonData jsonvale = JsonMapper.ToObject(www.text);
+        	JsonData jsonValue = JsonMapper.ToObject(www.text);
 
-			if(jsonvale.Count > 0)
+			if(jsonValue.Count > 0)
 			{
-				PlayerObj[] players = new PlayerObj[jsonvale.Count];
+				PlayerObj[] players = new PlayerObj[jsonValue.Count];
 
-				for(int i = 0; i < jsonvale.Count; i++)
+				for(int i = 0; i < jsonValue.Count; i++)
 				{
 					players[i] = new PlayerObj();
-					players[i].position = int.Parse(jsonvale[i]["position"].ToString());
-					players[i].id = int.Parse(jsonvale[i]["id"].ToString());
-					players[i].countryCode = jsonvale[i]["countryCode"].ToString().ToLower();
-					players[i].name = jsonvale[i]["name"].ToString();
-					players[i].points = float.Parse(jsonvale[i]["points"].ToString());
+					players[i].position = int.Parse(jsonValue[i]["position"].ToString());
+					players[i].id = int.Parse(jsonValue[i]["id"].ToString());
+					players[i].countryCode = jsonValue[i]["countryCode"].ToString().ToLower();
+					players[i].name = jsonValue[i]["name"].ToString();
+					players[i].points = float.Parse(jsonValue[i]["points"].ToString());
 				}
 				
 				callback(players,true);
@@ -189,12 +189,12 @@ public class Web
 
 		if(!string.IsNullOrEmpty(www.text) && www.text != "null")
 		{
-			JsonData jsonvale = JsonMapper.ToObject(www.text);
+			JsonData jsonValue = JsonMapper.ToObject(www.text);
 
-			for(int i = 0; i < jsonvale.Count; i++)
+			for(int i = 0; i < jsonValue.Count; i++)
 			{				
-				int type = int.Parse(jsonvale[i]["type"].ToString());
-				NotificationUI.o.AddToShowQueue(new Notification(type,jsonvale[i]["message"].ToString(),type == 1 ? "NewsFeed" : "Reply"));
+				int type = int.Parse(jsonValue[i]["type"].ToString());
+				NotificationUI.o.AddToShowQueue(new Notification(type,jsonValue[i]["message"].ToString(),type == 1 ? "NewsFeed" : "Reply"));
 			}
 		}
 	}
@@ -239,35 +239,35 @@ public class Web
 
         if(!string.IsNullOrEmpty(www.text) && !www.text.Contains("null"))
         {
-        	JsonData jsonvale = JsonMapper.ToObject(www.text);
+        	JsonData jsonValue = JsonMapper.ToObject(www.text);
 
-			if(jsonvale.Count > 0)
+			if(jsonValue.Count > 0)
 			{
-				AdManager.o.unity.enable = int.Parse(jsonvale[0]["unity"].ToString()) == 1;
-				AdManager.o.admob.enable = int.Parse(jsonvale[0]["admob"].ToString()) == 1;
-				AdManager.o.facebook.enable = int.Parse(jsonvale[0]["facebook"].ToString()) == 1;
+				AdManager.o.unity.enable = int.Parse(jsonValue[0]["unity"].ToString()) == 1;
+				AdManager.o.admob.enable = int.Parse(jsonValue[0]["admob"].ToString()) == 1;
+				AdManager.o.facebook.enable = int.Parse(jsonValue[0]["facebook"].ToString()) == 1;
 				
-				AdManager.o.unity.appleID = jsonvale[0]["unityAdAppleId"].ToString();
-				AdManager.o.unity.androidID = jsonvale[0]["unityAdAndroidId"].ToString();
+				AdManager.o.unity.appleID = jsonValue[0]["unityAdAppleId"].ToString();
+				AdManager.o.unity.androidID = jsonValue[0]["unityAdAndroidId"].ToString();
 				
-				AdManager.o.admob.android.appID = jsonvale[0]["admobAppId"].ToString();
+				AdManager.o.admob.android.appID = jsonValue[0]["admobAppId"].ToString();
 
-				AdManager.o.admob.ios.rewardedID = jsonvale[0]["admobIosRewardedId"].ToString();
-				AdManager.o.admob.ios.interstitialID = jsonvale[0]["admobIosInterstitialId"].ToString();
-				AdManager.o.admob.android.rewardedID = jsonvale[0]["admobAndroidRewardedId"].ToString();
-				AdManager.o.admob.android.interstitialID = jsonvale[0]["admobAndroidInterstitialId"].ToString();
+				AdManager.o.admob.ios.rewardedID = jsonValue[0]["admobIosRewardedId"].ToString();
+				AdManager.o.admob.ios.interstitialID = jsonValue[0]["admobIosInterstitialId"].ToString();
+				AdManager.o.admob.android.rewardedID = jsonValue[0]["admobAndroidRewardedId"].ToString();
+				AdManager.o.admob.android.interstitialID = jsonValue[0]["admobAndroidInterstitialId"].ToString();
 
-				AdManager.o.facebook.iosInterstitialID = jsonvale[0]["facebookIosInterstitialId"].ToString();
-				AdManager.o.facebook.androidInterstitialID = jsonvale[0]["facebookAndroidInterstitialId"].ToString();
+				AdManager.o.facebook.iosInterstitialID = jsonValue[0]["facebookIosInterstitialId"].ToString();
+				AdManager.o.facebook.androidInterstitialID = jsonValue[0]["facebookAndroidInterstitialId"].ToString();
 
-				AdManager.o.customAd.ads = new MyAd[jsonvale.Count - 1];
+				AdManager.o.customAd.ads = new MyAd[jsonValue.Count - 1];
 
-				for(int i = 1;i < jsonvale.Count; i++)
+				for(int i = 1;i < jsonValue.Count; i++)
 				{
 					
-					AdManager.o.customAd.ads[i-1] = new MyAd(jsonvale[i]["id"].ToString(), 
-													jsonvale[i]["appId"].ToString(),
-													jsonvale[i]["url"].ToString());
+					AdManager.o.customAd.ads[i-1] = new MyAd(jsonValue[i]["id"].ToString(), 
+													jsonValue[i]["appId"].ToString(),
+													jsonValue[i]["url"].ToString());
 				}				
 			}
         }

@@ -317,7 +317,7 @@ public class GameTests : GameTest
         // Orange boxes: (60, 102) filled, (90, 102) not.
         Texture2D working = Graphic.LoadTexture(DataFile("4-0.png"));
         Assert.True(Close(Game.o.GetPixel(60, 102), working.GetPixel(60, 102)));
-        Assert.True(Close(Graphic.ToGray2(Game.o.GetPixel(90, 102)), working.GetPixel(90, 102)));
+        Assert.True(Close(Graphic.ToGrayScale(Game.o.GetPixel(90, 102)), working.GetPixel(90, 102)));
         Assert.False(Close(Game.o.GetPixel(90, 102), working.GetPixel(90, 102)));
         Assert.Equal(100f * Picture.o.filledBoxes / Picture.o.totalBoxes, PlayerPrefs.GetFloat("4-0progress"));
         Assert.Equal(History, PlayerPrefs.GetString("4-0coloringorder"));
@@ -381,12 +381,12 @@ public class GameTests : GameTest
         Debug.Log("note one");
         Debug.LogWarning("note two");
         Do("wait 0.2");
-        string ui = Do("call Log.UI");
+        string ui = Do("call Log.logText");
         Assert.Contains("\no - note one, , Log", ui);
         Assert.Contains("\no - note two, , Warning", ui);
         Assert.Equal(Color.black, GUI.color);
         Do("touch 75,1895");
-        Assert.DoesNotContain("note one", Do("call Log.UI"));
+        Assert.DoesNotContain("note one", Do("call Log.logText"));
         Do("touch 175,1895");
         Assert.Equal(Color.white, GUI.color);
     }

@@ -163,7 +163,7 @@ public class RuleTests : GameTest
         int[] pixels = { 75, 100, 150, 200, 250, 300 }, size = { 25, 20, 25, 20, 25, 20 }, divs = { 3, 5, 6, 10, 10, 15 };
         for (int f = 1; f <= 6; f++)
         {
-            d.SetAppResoultion(f);
+            d.SetAppResolution(f);
             Assert.Equal(new[] { pixels[f - 1], size[f - 1], divs[f - 1], f }, new[] { Picture.IMAGE_PIXELS, Picture.PORTION_SIZE, Picture.PORTION_DIVS, P("ResoultionFactor") });
             Assert.Equal(f - 1, Enumerable.Range(0, 6).Single(i => MainUI.o.resolutionModes.GetChild(i).GetComponent<Text>().fontStyle == FontStyle.Bold));
         }
@@ -216,7 +216,7 @@ public class RuleTests : GameTest
     {
         Color c = new Color(0.2f, 0.6f, 0.4f, 0.5f);
         float lum = 0.299f * 0.2f + 0.587f * 0.6f + 0.114f * 0.4f;
-        Color g = Graphic.ToGray2(c);
+        Color g = Graphic.ToGrayScale(c);
         Assert.Equal(new[] { lum, lum, lum, 0.5f }, new[] { g.r, g.g, g.b, g.a });
         // Light greys 0.75..1, so a black letter reads on any colour.
         Assert.Equal(0.75f, Graphic.ToGray(Color.black).r, 5);
