@@ -230,7 +230,7 @@ public class Inpute : MonoBehaviour
             picture.localPosition -= deltaZoom;
 
             // Scale Content according to Picture
-            Picture.o.content.localPosition += (1) * deltaZoom / picture.localScale.x;
+            Picture.o.content.localPosition += deltaZoom / picture.localScale.x;
 
             // Scale Picture
             picture.localScale = Vector3.one * Mathf.Lerp(picture.localScale.x, maxZoom, Time.deltaTime * 10);

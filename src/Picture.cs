@@ -98,8 +98,7 @@ public class Picture : MonoBehaviour
             for (int j = 0; j < PORTION_DIVS; j++)
             {
                 Transform portion = Instantiate((GameObject)Resources.Load("Prefabs/Portion")).transform;
-                string message = Path.Combine(Application.persistentDataPath, "Portion" + i + "," + j + ".png");
-                portion.GetComponent<SpriteRenderer>().sprite = Graphic.TextureToSprite(Graphic.LoadTexture(message));
+                portion.GetComponent<SpriteRenderer>().sprite = Graphic.TextureToSprite(Graphic.LoadTexture(Path.Combine(Application.persistentDataPath, "Portion" + i + "," + j + ".png")));
                 portion.SetParent(content);
                 portion.localPosition = POSITION;
                 portion.localScale = PORTION_SPRITE_SIZE;

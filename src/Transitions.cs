@@ -43,7 +43,7 @@ public static class Transitions
 	        int endY = Picture.PORTION_DIVS;
 	        int centerX = (endX + startX) / 2;
 	        int centerY = (endY + startY) / 2;		
-	        int m = (int)centerY - (int)startY;
+	        int m = centerY - startY;
 			float speed = 0.1f / m;
 
 	        for (int i = 1; i <= m+1; i++)
@@ -111,7 +111,7 @@ public static class Transitions
 	        int centerY = (endY + startY) / 2 + 1;
 
 	        //determine number of moves m
-	        int m = (int)centerY - (int)startY;
+	        int m = centerY - startY;
 	        m += m < Picture.PORTION_DIVS / 2 ? 1 : 0;
 
 			float speed = 0.1f / m;
