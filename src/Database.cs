@@ -158,10 +158,10 @@ public class Database : ScriptableObject {
 		}
 
 		for (int i = 0; i < 4; i++) {
-			if (i == 0 || i == 2 || i == 3) {
+			if (i == FAVORITE || i == WORKING || i == COMPLETE) {
 				data += "#";
 				for (int j = 0; j < categories[i].indexes.Count; j++) {
-					data += (j > 0 ? "," : string.Empty) + categories[i].indexes[j].x + "|" + categories[i].indexes[j].y + (i == 2 ? "|" + (int)PlayerPrefs.GetFloat (categories[i].indexes[j].x + "-" + categories[i].indexes[j].y + "progress", 0) : string.Empty);
+					data += (j > 0 ? "," : string.Empty) + categories[i].indexes[j].x + "|" + categories[i].indexes[j].y + (i == WORKING ? "|" + (int)PlayerPrefs.GetFloat (categories[i].indexes[j].x + "-" + categories[i].indexes[j].y + "progress", 0) : string.Empty);
 				}
 			}
 		}
@@ -231,7 +231,7 @@ public class Database : ScriptableObject {
 	/// Other categories pass through unchanged.
 	/// </summary>
 	public void GetPictureIndex(ref int catNo, ref int picNo){
-		if (catNo == 0 || catNo == 2 || catNo == 3) {
+		if (catNo == FAVORITE || catNo == WORKING || catNo == COMPLETE) {
 			int cat = catNo;
 			catNo = categories[cat].indexes[picNo].x;
 			picNo = categories[cat].indexes[picNo].y;
@@ -270,7 +270,7 @@ public class Database : ScriptableObject {
 		viewPositions.Clear ();
 		for (int i = 0; i < categories.Length; i++) {
 			
-			if (i == 0 || i == 2 || i == 3) {
+			if (i == FAVORITE || i == WORKING || i == COMPLETE) {
 				categories [i].indexes.Clear ();
 				categories [i].picsCount = PlayerPrefs.GetInt (i + "PicturesCount", 0);
 				for (int j = 0; j < categories[i].picsCount; j++) {

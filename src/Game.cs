@@ -121,11 +121,11 @@ public class Game : MonoBehaviour {
 		// A partly colored picture is added to the working list. A finished one moves from working
 		// to complete.
 		if (Picture.o.filledBoxes > 0 && Picture.o.filledBoxes < Picture.o.totalBoxes)
-			Database.o.AddOrRemovePicture (2, categoryNo, pictureNo, true);
+			Database.o.AddOrRemovePicture (Database.WORKING, categoryNo, pictureNo, true);
 
 		if (Picture.o.filledBoxes >= Picture.o.totalBoxes) {
-			Database.o.AddOrRemovePicture (2, categoryNo, pictureNo, false);
-			Database.o.AddOrRemovePicture (3, categoryNo, pictureNo, true);
+			Database.o.AddOrRemovePicture (Database.WORKING, categoryNo, pictureNo, false);
+			Database.o.AddOrRemovePicture (Database.COMPLETE, categoryNo, pictureNo, true);
 		}
 
 	}

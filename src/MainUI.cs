@@ -161,10 +161,10 @@ public class MainUI : MonoBehaviour
     {
         // Picture numbers are 0-based, so with 3 existing imports the new photo becomes number 3
         // and the count becomes 4.
-        int newCount = ++Database.o.categories[1].picsCount;
-        Database.o.SaveSourceImage(texture, 1, newCount - 1, true, false);
+        int newCount = ++Database.o.categories[Database.MYPHOTOS].picsCount;
+        Database.o.SaveSourceImage(texture, Database.MYPHOTOS, newCount - 1, true, false);
         SwitchMode(false);
-        OpenCategory(1);
+        OpenCategory(Database.MYPHOTOS);
         Database.o.photoImported++;
         print("SaveGalleryTexture");
     }
@@ -237,7 +237,7 @@ public class MainUI : MonoBehaviour
         categoriesPanel.SetActive(false);
         picturesTitle.text = Database.o.categories[catNo].title;
         // Categories 1-3 show a trash button instead of the favourite button.
-        bool trash = catNo == 1 || catNo == 2 || catNo == 3 ? true : false;
+        bool trash = catNo == Database.MYPHOTOS || catNo == Database.WORKING || catNo == Database.COMPLETE ? true : false;
         pictureContents.GetChild(0).GetChild(2).gameObject.SetActive(trash);
         pictureContents.GetChild(0).GetChild(3).gameObject.SetActive(!trash);
         pictureContents.GetChild(0).GetChild(2).GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Trash");
@@ -255,7 +255,7 @@ public class MainUI : MonoBehaviour
         yield return new WaitForEndOfFrame();
         int length = Database.o.categories[catNo].picsCount;
         // Imported photos get one extra slot for the "add photo" button.
-        length += openedCategory == 1 ? 1 : 0;
+        length += openedCategory == Database.MYPHOTOS ? 1 : 0;
         for (int i = 0; i < length; i += imagesInPictureRow)
         {
             Transform row = Code.AddPanel(Resources.Load("Prefabs/PicturePanel") as GameObject, pictureContents, 240, true);
@@ -285,7 +285,7 @@ public class MainUI : MonoBehaviour
                         www.Dispose();
                     }
                     // The last slot of category 1 always shows the plus image.
-                    LoadPicturePanel(row.GetChild(no), openedCategory == 1 && picNo >= length - 1 ? plusImg : icon, picNo);
+                    LoadPicturePanel(row.GetChild(no), openedCategory == Database.MYPHOTOS && picNo >= length - 1 ? plusImg : icon, picNo);
 
                     yield return new WaitForEndOfFrame();
                 }
@@ -303,17 +303,17 @@ public class MainUI : MonoBehaviour
         panel.GetChild(0).GetComponent<Image>().sprite = picture;
         // Slot number picsCount in category 1 is the extra slot and opens the photo picker
         // instead.
-        if (openedCategory == 1 && pictureNo == Database.o.categories[1].picsCount)
+        if (openedCategory == Database.MYPHOTOS && pictureNo == Database.o.categories[Database.MYPHOTOS].picsCount)
             panel.GetComponent<Button>().onClick.AddListener(() => imagePicker.OnPressShowPicker());
         else
         {
             panel.GetComponent<Button>().onClick.AddListener(() => PictureUI.o.Open(panel.GetChild(0).GetComponent<Image>(), catNo, picNo));
             bool trash =
-                openedCategory == 1 || openedCategory == 2 || openedCategory == 3 ? true : false;
+                openedCategory == Database.MYPHOTOS || openedCategory == Database.WORKING || openedCategory == Database.COMPLETE ? true : false;
             // In categories 1-3 the button removes or resets the picture; elsewhere index 0
             // toggles the favourite.
-            panel.GetChild(trash ? 2 : 3).GetComponent<Button>().onClick.AddListener(() => SelectFavorite(panel, catNo, picNo, trash ? openedCategory : 0));
-            if (Database.o.categories[0].indexes.Contains(new Vector2Int(catNo, picNo)))
+            panel.GetChild(trash ? 2 : 3).GetComponent<Button>().onClick.AddListener(() => SelectFavorite(panel, catNo, picNo, trash ? openedCategory : Database.FAVORITE));
+            if (Database.o.categories[Database.FAVORITE].indexes.Contains(new Vector2Int(catNo, picNo)))
             {
                 panel.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Favorite2");
             }
@@ -328,7 +328,7 @@ public class MainUI : MonoBehaviour
     public void SelectFavorite(Transform panel, int catNo, int picNo, int index)
     {
         bool removeFav = true;
-        if (index == 1 || index == 2 || index == 3)
+        if (index == Database.MYPHOTOS || index == Database.WORKING || index == Database.COMPLETE)
         { //1 trash, 2 color Picture, 3 removelockpic
             PlayerPrefs.SetString(catNo + "-" + picNo + "coloringorder", string.Empty);
             for (int j = 0; j < Game.noOfAds; j++)
@@ -336,17 +336,17 @@ public class MainUI : MonoBehaviour
                 PlayerPrefs.SetInt(catNo + "-" + picNo + "colorAdNo" + j, -999);
             }
 
-            if (index == 1)
+            if (index == Database.MYPHOTOS)
             { //trash        
-                Database.o.AddOrRemovePicture(2, catNo, picNo, false); //color
-                Database.o.AddOrRemovePicture(3, catNo, picNo, false); //lock
-                Database.o.AddOrRemovePicture(0, catNo, picNo, false); //fav 
+                Database.o.AddOrRemovePicture(Database.WORKING, catNo, picNo, false);
+                Database.o.AddOrRemovePicture(Database.COMPLETE, catNo, picNo, false);
+                Database.o.AddOrRemovePicture(Database.FAVORITE, catNo, picNo, false);
 
-                string path = Path.Combine(Application.persistentDataPath, 1 + "-");
-                Database.o.categories[1].picsCount--;
+                string path = Path.Combine(Application.persistentDataPath, Database.MYPHOTOS + "-");
+                Database.o.categories[Database.MYPHOTOS].picsCount--;
                 // The last photo is moved into the deleted slot so photo numbers stay
                 // 0..picsCount-1 with no gaps.
-                int lastPicNo = Database.o.categories[1].picsCount;
+                int lastPicNo = Database.o.categories[Database.MYPHOTOS].picsCount;
                 if (lastPicNo == picNo)
                 {
                     File.Delete(path + picNo + "c" + ".png");
@@ -360,12 +360,12 @@ public class MainUI : MonoBehaviour
                     File.Replace(path + lastPicNo + ".png", path + picNo + ".png", path + "temp" + ".png");
                     File.Delete(path + "temp" + ".png");
                     // Its list entries and saved keys move with its files.
-                    string from = 1 + "-" + lastPicNo, to = 1 + "-" + picNo;
-                    foreach (int k in new[] { 0, 2, 3 })
-                        if (Database.o.categories[k].indexes.Contains(new Vector2Int(1, lastPicNo)))
+                    string from = Database.MYPHOTOS + "-" + lastPicNo, to = Database.MYPHOTOS + "-" + picNo;
+                    foreach (int k in new[] { Database.FAVORITE, Database.WORKING, Database.COMPLETE })
+                        if (Database.o.categories[k].indexes.Contains(new Vector2Int(Database.MYPHOTOS, lastPicNo)))
                         {
-                            Database.o.AddOrRemovePicture(k, 1, lastPicNo, false);
-                            Database.o.AddOrRemovePicture(k, 1, picNo, true);
+                            Database.o.AddOrRemovePicture(k, Database.MYPHOTOS, lastPicNo, false);
+                            Database.o.AddOrRemovePicture(k, Database.MYPHOTOS, picNo, true);
                         }
                     PlayerPrefs.SetString(to + "coloringorder", PlayerPrefs.GetString(from + "coloringorder"));
                     PlayerPrefs.SetString(from + "coloringorder", string.Empty);
@@ -385,10 +385,10 @@ public class MainUI : MonoBehaviour
             else //Color or Lock remove: the grey working copy is made again from the colour copy
                 Database.o.SaveSourceImage(Database.o.GetSourceImage(catNo, picNo).texture, catNo, picNo, false, true);
         }
-        else if (index == 0)
+        else if (index == Database.FAVORITE)
         {//favorite
             // True when the picture is already a favourite, which means this press removes it.
-            removeFav = Database.o.categories[0].indexes.Contains(new Vector2Int(catNo, picNo));
+            removeFav = Database.o.categories[Database.FAVORITE].indexes.Contains(new Vector2Int(catNo, picNo));
             if (picturesPanel.activeSelf)
                 panel.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>(!removeFav ? "Images/Favorite2" : "Images/Unfavorite2");
         }
@@ -398,13 +398,13 @@ public class MainUI : MonoBehaviour
         if (
             picturesPanel.activeSelf &&
             !isHome &&
-            (catNo != 1 || index != 0))
-            StartCoroutine(Code.ScaleObj(panel, Vector2.zero, (flag) => { if (index == 1) OpenCategory(1); }, 2));
+            (catNo != Database.MYPHOTOS || index != Database.FAVORITE))
+            StartCoroutine(Code.ScaleObj(panel, Vector2.zero, (flag) => { if (index == Database.MYPHOTOS) OpenCategory(Database.MYPHOTOS); }, 2));
     }
 
     public void UI_ShowFavorites(Image img)
     {
-        int index = openedCategory == 1 || openedCategory == 2 || openedCategory == 3 ? 2 : 3;
+        int index = openedCategory == Database.MYPHOTOS || openedCategory == Database.WORKING || openedCategory == Database.COMPLETE ? 2 : 3;
         // The mode switches on when the first row's first action button is hidden; with no rows
         // the mode is off.
         bool removeFav = pictureContents.childCount > 1 && !pictureContents.GetChild(1).GetChild(0).GetChild(index).gameObject.activeSelf;

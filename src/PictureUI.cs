@@ -31,10 +31,10 @@ public class PictureUI : MonoBehaviour
         Game.categoryNo = catNo;
         picturePanel.SetActive(true);
         // Only category 1 pictures can be rotated.
-        rotateBtn.SetActive(Game.categoryNo == 1);
+        rotateBtn.SetActive(Game.categoryNo == Database.MYPHOTOS);
         image.sprite = Database.o.GetWorkingImage(Game.categoryNo, Game.pictureNo);
         // Category 0 holds favourites as (category, picture) pairs.
-        favorite = Database.o.categories[0].indexes.Contains(new Vector2Int(Game.categoryNo, Game.pictureNo));
+        favorite = Database.o.categories[Database.FAVORITE].indexes.Contains(new Vector2Int(Game.categoryNo, Game.pictureNo));
         favoriteBtn.sprite = Resources.Load<Sprite>(favorite == true ? "Images/Favorite" : "Images/Unfavorite");
         o.CheckLock(unlockBtn, catNo, picNo);
         // Must follow CheckLock, since it copies the unlock button's state.
@@ -97,8 +97,8 @@ public class PictureUI : MonoBehaviour
         // Saved history coordinates refer to the unrotated grid, so the history is cleared.
         PlayerPrefs.SetString(Game.categoryNo + "-" + Game.pictureNo + "coloringorder", string.Empty);
         image.sprite = openedImage.sprite = Database.o.GetWorkingImage(Game.categoryNo, Game.pictureNo);
-        Database.o.AddOrRemovePicture(2, Game.categoryNo, Game.pictureNo, false);
-        Database.o.AddOrRemovePicture(3, Game.categoryNo, Game.pictureNo, false);
+        Database.o.AddOrRemovePicture(Database.WORKING, Game.categoryNo, Game.pictureNo, false);
+        Database.o.AddOrRemovePicture(Database.COMPLETE, Game.categoryNo, Game.pictureNo, false);
     }
 
     public void Unlock()
