@@ -82,16 +82,15 @@ public class Picture : MonoBehaviour
     private void Create()
     {
         Database.o.CreateMaskAndPortions();
-        // This local Vector2 hides the static int PORTION_SIZE inside Create. Here it is the world
-        // size of one portion, IMAGE_SIZE / 15.
-        Vector2 PORTION_SIZE = new Vector2(IMAGE_SIZE / PORTION_DIVS, IMAGE_SIZE / PORTION_DIVS);
+        // The world size of one portion, IMAGE_SIZE / 15.
+        Vector2 PORTION_WORLD_SIZE = new Vector2(IMAGE_SIZE / PORTION_DIVS, IMAGE_SIZE / PORTION_DIVS);
         // Scale is IMAGE_SIZE / 75. For example, IMAGE_SIZE 6 gives portions spaced 0.4 apart and
         // scaled 0.08.
         Vector2 PORTION_SPRITE_SIZE = Vector2.one * (IMAGE_SIZE / (IMAGE_PIXELS / 4f));
-        Vector2 INIT_POSITION = new Vector2(PORTION_DIVS * PORTION_SIZE.x, PORTION_DIVS * PORTION_SIZE.y);
+        Vector2 INIT_POSITION = new Vector2(PORTION_DIVS * PORTION_WORLD_SIZE.x, PORTION_DIVS * PORTION_WORLD_SIZE.y);
         // Start at the centre of the bottom-left portion so the grid is centred on content. For
         // IMAGE_SIZE 6 that is -3 + 0.2 = -2.8.
-        INIT_POSITION = -INIT_POSITION / 2 + PORTION_SIZE / 2;
+        INIT_POSITION = -INIT_POSITION / 2 + PORTION_WORLD_SIZE / 2;
         Vector2 POSITION = INIT_POSITION;
         for (int i = 0; i < PORTION_DIVS; i++)
         {
@@ -106,10 +105,10 @@ public class Picture : MonoBehaviour
                 // x / PORTION_SIZE lookups elsewhere. File names are "Portion" + row + "," +
                 // column.
                 portions[j, i] = portion.GetComponent<SpriteRenderer>().sprite;
-                POSITION.x += PORTION_SIZE.x;
+                POSITION.x += PORTION_WORLD_SIZE.x;
             }
             POSITION.x = INIT_POSITION.x;
-            POSITION.y += PORTION_SIZE.y;
+            POSITION.y += PORTION_WORLD_SIZE.y;
         }
 
         mask.sprite = Graphic.TextureToSprite(Graphic.LoadTexture(Path.Combine(Application.persistentDataPath, "Mask.png")));
@@ -231,23 +230,23 @@ public class Picture : MonoBehaviour
     public int ColorBoxes(int x, int y, int colorNo, int state)
     {
         List<Vector2Int> shape = Shape.Circle(x, y, state == 1 ? colorNo : -colorNo, IMAGE_PIXELS, IMAGE_PIXELS);
-        // This local list hides the static portions. Each touched texture is applied once after
-        // all SetPixel calls, since Apply uploads the whole texture.
-        List<Vector2Int> portions = new List<Vector2Int>(); // Track touched portions to apply the changes at the end.
+        // Each touched texture is applied once after all SetPixel calls, since Apply uploads the
+        // whole texture.
+        List<Vector2Int> touchedPortions = new List<Vector2Int>(); // Track touched portions to apply the changes at the end.
 
         for (int i = 0; i < shape.Count; i++)
         {
             ColorBox(shape[i].x, shape[i].y, colorNo, state);
             Vector2Int port = new Vector2Int(shape[i].x / PORTION_SIZE, shape[i].y / PORTION_SIZE);
-            if (!portions.Contains(port))
+            if (!touchedPortions.Contains(port))
             {
-                portions.Add(port);
+                touchedPortions.Add(port);
             }
         }
 
-        for (int i = 0; i < portions.Count; i++)
+        for (int i = 0; i < touchedPortions.Count; i++)
         {
-            Picture.portions[portions[i].x, portions[i].y].texture.Apply();
+            portions[touchedPortions[i].x, touchedPortions[i].y].texture.Apply();
         }
 
         // Do not save interactions of recap.
