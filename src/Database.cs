@@ -109,17 +109,8 @@ public class Database : ScriptableObject {
 		SetAppResolution (fact);
 
 
+		// Also fills the view positions, one entry per category.
 		SetPicturesCount ();
-
-
-
-		// SetPicturesCount above also fills the view positions; they are read once more here, one
-		// entry per category.
-		viewPositions.Clear ();
-
-		for (int i = 0; i < categories.Length; i++) {
-			viewPositions.Add (PlayerPrefs.GetInt (i + "ViewPosition", i));
-		}
 
 		NotificationUI.o.DecrementFeedbackCounter ();
 		gameOpened++;
